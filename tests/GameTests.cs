@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -248,5 +249,24 @@ public class GameTests
         Run(1);
         Assert.Equal(x - 2, train.position.x, 3);
         Assert.Equal(angle + 48, windmill.rotation.eulerAngles.z, 3);
+    }
+
+    [Fact]
+    public async Task LaneServerMessagesMoveThePlayerAndTheGameRunsWithoutIt()
+    {
+        Game("meth");
+        Until(() => Log().Contains("Connection closed!"));
+        var server = LaneServer.Start();
+        try
+        {
+            var player = Game("meth");
+            Until(() => LaneServer.Clients.Count > 0);
+            foreach (var lane in new[] { 4f, 6f })
+            {
+                await LaneServer.Send((lane * 100000).ToString());
+                Until(() => player.transform.position.z == lane);
+            }
+        }
+        finally { server.Stop(); }
     }
 }
