@@ -90,9 +90,13 @@ public static class Example
     /// <summary>A KeyCode name presses that key; any other word clicks the button of that name.</summary>
     public static void Handle(string word)
     {
+        if (Enum.IsDefined(typeof(KeyCode), word))
+        {
+            Input.Press(Enum.Parse<KeyCode>(word));
+            return;
+        }
         var target = Engine.All<MonoBehaviour>().FirstOrDefault(b => b.GetType().GetMethod(word) != null);
-        if (Enum.IsDefined(typeof(KeyCode), word)) Input.Press(Enum.Parse<KeyCode>(word));
-        else if (target == null) Debug.Log("No button " + word);
+        if (target == null) Debug.Log("No button " + word);
         else Engine.Send(target, word);
     }
 
