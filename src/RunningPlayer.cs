@@ -39,18 +39,18 @@ public class RunningPlayer : MonoBehaviour
         if (currentLane.z == 5.0f)
         {
             // Exact float compares on z at 4, 5 and 6 mark the three lanes; landing on one
-            // re-enables lane changes.
-            AnimControl.Reset();
+            // re-enables lane changes. A jump keeps its animation until stopJump resets it.
+            if (isJumping == false) AnimControl.Reset();
             laneChange = false;
         }
         else if (currentLane.z == 6.0f)
         {
-            AnimControl.Reset();
+            if (isJumping == false) AnimControl.Reset();
             laneChange = false;
         }
         else if (currentLane.z == 4.0f)
         {
-            AnimControl.Reset();
+            if (isJumping == false) AnimControl.Reset();
             laneChange = false;
         }
 

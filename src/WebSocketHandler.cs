@@ -62,7 +62,7 @@ public class WebSocketHandler : MonoBehaviour
     {
     }
 
-    private async void OnApplicationQuit()
+    private async void OnDestroy()
     {
         await websocket.Close();
     }

@@ -13,9 +13,8 @@ public class selectedSkin : MonoBehaviour
     void Start()
     {
         string selectedSkinName = PlayerPrefs.GetString("SelectedSkin");
-        // An empty choice or an empty list throws, and the fallback skin is never reached in that
-        // case.
-        if ((String.IsNullOrEmpty(selectedSkinName)) || players.Count == 0)
+        // An empty choice or an empty list throws only when there is no fallback skin either.
+        if (((String.IsNullOrEmpty(selectedSkinName)) || players.Count == 0) && FallBackSkin == null)
         {
 
             throw new Exception("No Skin Selected / No Skins in List");

@@ -107,10 +107,9 @@ public class GameTests
     }
 
     [Fact]
-    public void SelectedSkinCopiesTheChoiceOrTheFallbackAndThrowsWithoutAChoice()
+    public void SelectedSkinCopiesTheChoiceOrTheFallbackWhenNoneIsSavedOrKnown()
     {
-        Assert.Empty(Game(null).transform.children);
-        Assert.Contains("Exception: No Skin Selected / No Skins in List", Log());
+        Assert.Equal("meth(Clone)", Game(null).transform.children.Single().name);
         Assert.Equal("Tiger_001(Clone)", Game("Tiger_001").transform.children.Single().name);
         Assert.Equal("meth(Clone)", Game("Dragon").transform.children.Single().name);
     }
@@ -149,7 +148,7 @@ public class GameTests
         Engine.Step();
         Assert.Equal(("Jump", 2f), (skin.state, body.velocity.y));
         Run(1);
-        Assert.Equal(("Run", -2f), (skin.state, body.velocity.y));
+        Assert.Equal(("Jump", -2f), (skin.state, body.velocity.y));
         Run(0.75f);
         Assert.Equal(0, body.velocity.y);
         Assert.Equal(0.5, player.transform.position.y, 3);
@@ -157,6 +156,7 @@ public class GameTests
         Engine.Step();
         Assert.Equal(0, body.velocity.y);
         Run(0.5f);
+        Assert.Equal("Run", skin.state);
         Example.Handle("UpArrow");
         Engine.Step();
         Assert.Equal(("Jump", 2f), (skin.state, body.velocity.y));

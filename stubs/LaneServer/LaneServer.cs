@@ -38,6 +38,7 @@ public static class LaneServer
                     lock (Clients) Clients.Add(socket);
                     Console.WriteLine("A game said GAMESOCKET");
                 }
+            await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", default);
         }
         catch (WebSocketException) { }
         lock (Clients) Clients.Remove(socket);

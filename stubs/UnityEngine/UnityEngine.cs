@@ -290,7 +290,7 @@ public static class Engine
 
     static List<MonoBehaviour> Behaviours(bool started) => All<MonoBehaviour>().Where(b => b.enabled && b.started == started).ToList();
 
-    /// <summary>One frame: Start, physics, Update, coroutines, LateUpdate, destroys, scene load.</summary>
+    /// <summary>One frame: Start, physics, Update, coroutines, LateUpdate, destroys (OnDestroy), scene load.</summary>
     public static void Step(float seconds = 1f / 60)
     {
         frame++;
@@ -318,6 +318,7 @@ public static class Engine
 
     static void Remove(GameObject g)
     {
+        g.components.OfType<MonoBehaviour>().Where(b => b.started).ToList().ForEach(b => Send(b, "OnDestroy"));
         g.destroyed = true;
         g.components.ForEach(c => c.destroyed = true);
         GameObject.all.Remove(g);
