@@ -26,7 +26,7 @@ public class gameflow : MonoBehaviour
 
     private Vector3 nextMoneySpawn;
 
-    private GameObject objecttoSpawn;
+    private GameObject objectToSpawn;
     private Transform objectTrans;
 
     public Canvas canvas;
@@ -63,15 +63,15 @@ public class gameflow : MonoBehaviour
         yield return new WaitForSeconds(1);
         randZ = UnityEngine.Random.Range(6, 3);
         // Both objects and tiles need at least one entry, or the index throws.
-        objecttoSpawn = objects[UnityEngine.Random.Range(0, objects.Count)];
-        objectTrans = objecttoSpawn.transform;
+        objectToSpawn = objects[UnityEngine.Random.Range(0, objects.Count)];
+        objectTrans = objectToSpawn.transform;
         nextObjectSpawn = nextTileSpawn;
         nextObjectSpawn.z = randZ;
         // The obstacle keeps its prefab's own height.
         nextObjectSpawn.y = objectTrans.position.y;
         selectedTile = tiles[UnityEngine.Random.Range(0, tiles.Count)];
         Instantiate(selectedTile, nextTileSpawn, selectedTile.transform.rotation);
-        Instantiate(objecttoSpawn, nextObjectSpawn, objectTrans.rotation);
+        Instantiate(objectToSpawn, nextObjectSpawn, objectTrans.rotation);
         nextTileSpawn.x += SpawnInterval;
         StartCoroutine(spawnTile());
     }
