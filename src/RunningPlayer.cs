@@ -65,7 +65,7 @@ public class RunningPlayer : MonoBehaviour
         {
             moveRight();
         }
-        if (((Input.GetKeyDown(KeyCode.Space)) || Input.GetKeyDown(KeyCode.UpArrow)) && isJumping == false)
+        if ((Input.GetKeyDown(KeyCode.Space) || Input.GetKeyDown(KeyCode.UpArrow)) && isJumping == false)
         {
             //controll the double jump
             Jump();

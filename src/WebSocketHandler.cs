@@ -38,7 +38,7 @@ public class WebSocketHandler : MonoBehaviour
         {
             var message = System.Text.Encoding.UTF8.GetString(bytes);
             Debug.Log("msg: " + message);
-            Vector3 moveToLane = new Vector3(currentLane.x, currentLane.y, (float.Parse(message)) / 100000f);
+            Vector3 moveToLane = new Vector3(currentLane.x, currentLane.y, float.Parse(message) / 100000f);
             // With t = 3, Lerp clamps to the target, so the player jumps straight to the new z.
             playerObject.position = Vector3.Lerp(transform.position, moveToLane, 3.0f);
         };

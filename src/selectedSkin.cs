@@ -14,7 +14,7 @@ public class selectedSkin : MonoBehaviour
     {
         string selectedSkinName = PlayerPrefs.GetString("SelectedSkin");
         // An empty choice or an empty list throws only when there is no fallback skin either.
-        if (((String.IsNullOrEmpty(selectedSkinName)) || players.Count == 0) && FallBackSkin == null)
+        if ((String.IsNullOrEmpty(selectedSkinName) || players.Count == 0) && FallBackSkin == null)
         {
 
             throw new Exception("No Skin Selected / No Skins in List");
