@@ -133,6 +133,6 @@ public static class Example
             if (frame % 30 == 0) View();
             Thread.Sleep(Math.Max(0, (int)(frame * 1000L / 60 - clock.ElapsedMilliseconds)));
         }
-        Engine.All<MonoBehaviour>().ForEach(b => { Engine.Send(b, "OnApplicationQuit"); Engine.Send(b, "OnDestroy"); });
+        Engine.Quit();
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: only the members the game's scripts call, plus the host's side (Engine.Step,
-// Input.Press, PlayerPrefs.path). It is not Unity: nothing is drawn, and physics moves boxes by velocity.
+// Engine.Quit, Input.Press, PlayerPrefs.path). It is not Unity: nothing is drawn, and physics moves boxes by velocity.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -308,13 +308,23 @@ public static class Engine
         doomed.Clear();
         Input.down.Clear();
         if (SceneManagement.SceneManager.next is not int next) return;
-        GameObject.all.ToList().ForEach(Remove);
+        RemoveAll();
         routines.Clear();
         touching.Clear();
         SceneManagement.SceneManager.next = null;
         (SceneManagement.SceneManager.activeScene, var build) = SceneManagement.SceneManager.scenes[next];
         build();
     }
+
+    /// <summary>The end of the program: OnApplicationQuit to every behaviour, then every object goes.</summary>
+    public static void Quit()
+    {
+        All<MonoBehaviour>().ForEach(b => Send(b, "OnApplicationQuit"));
+        RemoveAll();
+    }
+
+    /// <summary>Removes each root object, and with it its children, so each is removed once.</summary>
+    static void RemoveAll() => GameObject.all.Where(g => g.transform.parent == null).ToList().ForEach(Remove);
 
     static void Remove(GameObject g)
     {
